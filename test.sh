@@ -20,7 +20,9 @@ run "ProgramFiles(x86)=$T/missing" "ProgramFiles=$T/pf"
 check "a missing ProgramFiles(x86) folder falls back to ProgramFiles" '[[ $out == *"started in $T/pf/$sub"* ]]'
 run "ProgramFiles(x86)=$T/none" "ProgramFiles=$T/none"
 check "a missing setup exits 0 and logs the failure" '[ $rc = 0 ] && [[ $out != *"Done!"* ]] && grep -q "^Failed to install drivers at" usb-driver-install.log'
-check "the log is appended, a line a run" '[ "$(grep -cE "^(Successfully installed|Failed to install) drivers at" usb-driver-install.log)" = 4 ]'
+run "ProgramFiles(x86)=$T/x86" STAND_IN_EXIT=2
+check "a setup exiting non-zero is a failure" '[[ $out != *"Done!"* ]] && grep -q "^Failed.*code 2" usb-driver-install.log'
+check "the log is appended, a line a run" '[ "$(grep -cE "^(Successfully installed|Failed to install) drivers at" usb-driver-install.log)" = 5 ]'
 
 echo "$pass passed, $fail failed"
 [ "$fail" = 0 ]

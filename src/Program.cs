@@ -18,7 +18,9 @@ namespace DriverInstallation2
                 psi.UseShellExecute = false;
                 psi.WorkingDirectory = basefolder;
                 Console.WriteLine(psi.WorkingDirectory);
-                Process.Start(psi).WaitForExit();
+                var setup = Process.Start(psi);
+                setup.WaitForExit();
+                if (setup.ExitCode != 0) throw new Exception($"Driver setup exited with code {setup.ExitCode}");
                 // Relative path: the log goes to this process's current directory, not basefolder,
                 // because WorkingDirectory applies only to the setup process.
                 File.AppendAllText("usb-driver-install.log", $"Successfully installed drivers at {DateTime.Now.ToString()}\r\n");
