@@ -23,12 +23,12 @@ namespace DriverInstallation2
                 if (setup.ExitCode != 0) throw new Exception($"Driver setup exited with code {setup.ExitCode}");
                 // Relative path: the log goes to this process's current directory, not basefolder,
                 // because WorkingDirectory applies only to the setup process.
-                File.AppendAllText("usb-driver-install.log", $"Successfully installed drivers at {DateTime.Now.ToString()}\r\n");
+                File.AppendAllText("usb-driver-install.log", $"Successfully installed drivers at {DateTime.Now}\r\n");
                 Console.WriteLine("Done!");
             }
             catch (Exception ex)
             {
-                File.AppendAllText("usb-driver-install.log", $"Failed to install drivers at {DateTime.Now.ToString()} {ex.ToString()}\r\n");
+                File.AppendAllText("usb-driver-install.log", $"Failed to install drivers at {DateTime.Now} {ex}\r\n");
             }
             // Exit code is 0 even after a failure; only the log tells them apart.
             Environment.Exit(0);
